@@ -53,7 +53,7 @@ namespace Evlatia.DataLibrary
         /// <returns>Registro del código postal</returns>
         public static CodigoPostal ObtenerCodigoPostalPorCodigo(uint codigo)
         {
-            return DACodigoPostal.Obtener(codigo);
+            return DACodigoPostal.ObtenerPorCodigo(codigo);
         }
 
         /// <summary>
