@@ -42,7 +42,7 @@ BEGIN
     WHERE (P_IdSucursal = 0 OR IdSucursal = P_IdSucursal)
         AND (P_IdVehiculo = 0 OR IdVehiculo = P_IdVehiculo)
         AND (P_IdChofer = 0 OR IdChofer = P_IdChofer)
-        AND (P_KmInicial > P_KmFinal OR (KmInicial >= P_KmInicial AND KmFinal <= P_KmFinal))
+        AND (P_KmInicial > P_KmFinal OR KmInicial BETWEEN P_KmInicial AND P_KmFinal)
         AND (P_FechaSalidaInicial > P_FechaSalidaFinal OR FechaSalida BETWEEN P_FechaSalidaInicial AND P_FechaSalidaFinal)
         AND (P_FechaRetornoInicial > P_FechaRetornoFinal OR FechaRetorno BETWEEN P_FechaRetornoInicial AND P_FechaRetornoFinal)
         AND CveStatus = P_CveStatus
