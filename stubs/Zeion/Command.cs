@@ -15,16 +15,15 @@ namespace Zeion.Data.Commands
     {
         private readonly Dictionary<string, object> valores = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
+        private readonly string procedimiento;
+
         public Command(string procedimiento)
         {
-            Procedimiento = procedimiento;
+            this.procedimiento = procedimiento;
         }
-
-        public string Procedimiento { get; }
 
         public object this[string parametro]
         {
-            get { return valores[parametro]; }
             set { valores[parametro] = value; }
         }
 
@@ -34,7 +33,7 @@ namespace Zeion.Data.Commands
         /// </summary>
         internal MySqlCommand Crear(ConnectionWrapper wrapper)
         {
-            MySqlCommand comando = new MySqlCommand(Procedimiento, (MySqlConnection)wrapper.Connection)
+            MySqlCommand comando = new MySqlCommand(procedimiento, (MySqlConnection)wrapper.Connection)
             {
                 CommandType = CommandType.StoredProcedure,
                 Transaction = (wrapper as TransactionWrapper)?.Transaction as MySqlTransaction
