@@ -23,6 +23,11 @@ CREATE TABLE IF NOT EXISTS OrdenesTransporteEntregas (
     INDEX (IdEntrega)
 );
 
+-- Las entregas de cada orden de transporte; una entrega finalizada se entregó completa.
+CREATE OR REPLACE VIEW EntregasOrdenesTransporte AS
+    SELECT e.*, oe.IdOrdenTransporte, IF(e.CveStatus = 'F', e.Cantidad, 0) AS Entregados FROM EntregasArticulos e
+    JOIN OrdenesTransporteEntregas oe ON oe.IdEntrega = e.Id;
+
 DELIMITER //
 
 CREATE OR REPLACE PROCEDURE OrdenesTransporte_ObtenerPorId(IN P_Id INT UNSIGNED)
@@ -57,19 +62,14 @@ BEGIN
     ORDER BY Id;
 END //
 
--- Una entrega finalizada se entregó completa.
 CREATE OR REPLACE PROCEDURE OrdenesTransporte_ObtenerEntregas(IN P_IdOrdenTransporte INT UNSIGNED)
 BEGIN
-    SELECT e.*, IF(e.CveStatus = 'F', e.Cantidad, 0) AS Entregados FROM EntregasArticulos e
-    JOIN OrdenesTransporteEntregas oe ON oe.IdEntrega = e.Id
-    WHERE oe.IdOrdenTransporte = P_IdOrdenTransporte ORDER BY e.Id;
+    SELECT * FROM EntregasOrdenesTransporte WHERE IdOrdenTransporte = P_IdOrdenTransporte ORDER BY Id;
 END //
 
 CREATE OR REPLACE PROCEDURE OrdenesTransporte_ObtenerEntrega(IN P_IdOrdenTransporte INT UNSIGNED, IN P_IdEntrega INT UNSIGNED)
 BEGIN
-    SELECT e.*, IF(e.CveStatus = 'F', e.Cantidad, 0) AS Entregados FROM EntregasArticulos e
-    JOIN OrdenesTransporteEntregas oe ON oe.IdEntrega = e.Id
-    WHERE oe.IdOrdenTransporte = P_IdOrdenTransporte AND e.Id = P_IdEntrega;
+    SELECT * FROM EntregasOrdenesTransporte WHERE IdOrdenTransporte = P_IdOrdenTransporte AND Id = P_IdEntrega;
 END //
 
 -- Las entregas vigentes del origen con la orden de transporte que las lleva (0 si ninguna).
