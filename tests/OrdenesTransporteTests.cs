@@ -61,6 +61,11 @@ namespace Evlatia.DataLibrary.Tests
 
             Assert.True(BMDistribucion.DesasignarEntregasOrdenTransporte(orden.Id, new Entregas { asignadas[0] }));
             Assert.Equal(asignadas[1].Id, Assert.Single(BMDistribucion.ObtenerEntregasPorOrdenTransporte(orden.Id)).Id);
+            Assert.False(BMDistribucion.DesasignarEntregasOrdenTransporte(orden.Id, new Entregas { asignadas[0] }));
+
+            Assert.True(BMDistribucion.CancelarOrdenTransporte(orden.Id));
+            Assert.All(BMDistribucion.ObtenerEntregasConOrdenTransporte(TipoOrigenEntrega.Peticion, asignadas[0].IdOrigen),
+                e => Assert.Equal(0u, e.IdOrdenTransporte));
         }
 
         [Fact]
@@ -102,6 +107,10 @@ namespace Evlatia.DataLibrary.Tests
             Assert.All(orden.Entregas, e => Assert.Equal(StatusEntrega.Finalizada, e.Status));
             Entregas pendientes = BMDistribucion.ObtenerEntregasPorOrigen(TipoOrigenEntrega.Peticion, entregas[0].IdOrigen);
             Assert.Equal(new[] { (nueva, 3u), (origen, 3u) }, pendientes.Where(e => e.Status == StatusEntrega.Disponible).Select(e => (e.IdSucursal, e.Cantidad)));
+
+            Assert.True(BMDistribucion.GuardarPeticion(BMDistribucion.ObtenerPeticion(entregas[0].IdOrigen)));
+            Assert.True(BMDistribucion.CancelarPeticion(entregas[0].IdOrigen));
+            Assert.Equal(new[] { 5u, 1u }, BMDistribucion.ObtenerEntregasPorOrdenTransporte(orden.Id).Select(e => e.Entregados));
         }
 
         [Fact]

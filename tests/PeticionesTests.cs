@@ -96,6 +96,7 @@ namespace Evlatia.DataLibrary.Tests
             BMDistribucion.AgregarDetallePeticion(0, peticion, ref otro);
             Peticion leida = BMDistribucion.ObtenerPeticion(peticion.Id);
             Assert.Equal(2, leida.Detalles.Count);
+            Assert.Equal(DateTime.Today, leida.FechaSolicitud.Date);
             Assert.Equal(new[] { 3u, 2u }, leida.Entregas.Select(e => e.Cantidad));
         }
 

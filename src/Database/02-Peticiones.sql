@@ -179,7 +179,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Peticiones_Cancelar(IN P_Id INT UNSIGNED, IN P_Usuario INT UNSIGNED)
 BEGIN
-    UPDATE Entregas SET CveStatus = 'C', ModificadoPor = P_Usuario WHERE CveOrigen = 'P' AND IdOrigen = P_Id;
+    UPDATE Entregas SET CveStatus = 'C', ModificadoPor = P_Usuario WHERE CveOrigen = 'P' AND IdOrigen = P_Id AND CveStatus <> 'F';
     UPDATE Peticiones SET CveStatus = 'C', ModificadoPor = P_Usuario WHERE Id = P_Id;
 END //
 
@@ -252,7 +252,7 @@ BEGIN
     WHERE e.Id = P_IdEntrega;
 END //
 
--- Guardar deja la entrega disponible.
+-- Guardar deja la entrega disponible, salvo la finalizada.
 CREATE OR REPLACE PROCEDURE Entregas_Guardar(INOUT P_Id INT UNSIGNED, IN P_CveOrigen CHAR(1), IN P_IdOrigen INT UNSIGNED,
     IN P_IdArticulo INT UNSIGNED, IN P_Cantidad INT UNSIGNED, IN P_CveTipo CHAR(1), IN P_IdSucursal INT UNSIGNED,
     IN P_IdDireccion INT UNSIGNED, IN P_FechaProgramada DATETIME, IN P_Observaciones VARCHAR(500), IN P_Usuario INT UNSIGNED)
@@ -266,7 +266,7 @@ BEGIN
     ELSE
         UPDATE Entregas SET CveOrigen = P_CveOrigen, IdOrigen = P_IdOrigen, IdArticulo = P_IdArticulo, Cantidad = P_Cantidad,
             CveTipo = P_CveTipo, IdSucursal = P_IdSucursal, IdDireccion = P_IdDireccion, FechaProgramada = P_FechaProgramada,
-            Observaciones = P_Observaciones, CveStatus = 'N', ModificadoPor = P_Usuario
+            Observaciones = P_Observaciones, CveStatus = IF(CveStatus = 'F', 'F', 'N'), ModificadoPor = P_Usuario
         WHERE Id = P_Id;
     END IF;
 END //
@@ -303,12 +303,12 @@ BEGIN
     UPDATE Entregas SET CveStatus = 'C', ModificadoPor = P_Usuario WHERE Id = P_Id;
 END //
 
--- Sin artículo (NULL) cancela todas las entregas del origen.
+-- Sin artículo (NULL) cancela todas las entregas del origen; las finalizadas no se cancelan.
 CREATE OR REPLACE PROCEDURE Entregas_CancelarPorOrigen(IN P_CveOrigen CHAR(1), IN P_IdOrigen INT UNSIGNED, IN P_IdArticulo INT UNSIGNED,
     IN P_Usuario INT UNSIGNED)
 BEGIN
     UPDATE Entregas SET CveStatus = 'C', ModificadoPor = P_Usuario
-    WHERE CveOrigen = P_CveOrigen AND IdOrigen = P_IdOrigen AND (P_IdArticulo IS NULL OR IdArticulo = P_IdArticulo);
+    WHERE CveOrigen = P_CveOrigen AND IdOrigen = P_IdOrigen AND (P_IdArticulo IS NULL OR IdArticulo = P_IdArticulo) AND CveStatus <> 'F';
 END //
 
 DELIMITER ;

@@ -72,11 +72,12 @@ BEGIN
     SELECT * FROM EntregasOrdenesTransporte WHERE IdOrdenTransporte = P_IdOrdenTransporte AND Id = P_IdEntrega;
 END //
 
--- Las entregas vigentes del origen con la orden de transporte que las lleva (0 si ninguna).
+-- Las entregas vigentes del origen con la orden de transporte no cancelada que las lleva (0 si ninguna).
 CREATE OR REPLACE PROCEDURE Entregas_ObtenerConOrdenTransporte(IN P_CveOrigen CHAR(1), IN P_IdOrigen INT UNSIGNED)
 BEGIN
     SELECT e.*, IFNULL(oe.IdOrdenTransporte, 0) AS IdOrdenTransporte FROM EntregasArticulos e
     LEFT JOIN OrdenesTransporteEntregas oe ON oe.IdEntrega = e.Id
+        AND oe.IdOrdenTransporte IN (SELECT Id FROM OrdenesTransporte WHERE CveStatus <> 'C')
     WHERE e.CveOrigen = P_CveOrigen AND e.IdOrigen = P_IdOrigen AND e.CveStatus <> 'C' ORDER BY e.Id;
 END //
 

@@ -809,6 +809,7 @@ namespace Evlatia.DataLibrary
                     Tipo = TipoEntrega.Consumo
                 });                
             }
+            if (peticion.Id < 1) peticion.FechaSolicitud = DateTime.Now;
             using (TransactionWrapper transaccion = new TransactionWrapper(Globales.ConnectionString))
             {
                 peticion.ModificadoPor = idPersonal;
@@ -1372,8 +1373,8 @@ namespace Evlatia.DataLibrary
                 int cambios = 0;
                 foreach (var item in entregas)
                 {
-                    DAOrdenesTransporte.DesasignarEntrega(idOrden, item.Id, idPersonal, transaccion.Connection, transaccion.Transaction);
-                    cambios++;
+                    if (DAOrdenesTransporte.DesasignarEntrega(idOrden, item.Id, idPersonal, transaccion.Connection, transaccion.Transaction))
+                        cambios++;
                 }
                 transaccion.Commit();
                 return cambios > 0;
