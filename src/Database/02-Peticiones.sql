@@ -179,7 +179,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE Peticiones_Cancelar(IN P_Id INT UNSIGNED, IN P_Usuario INT UNSIGNED)
 BEGIN
-    UPDATE Entregas SET CveStatus = 'C', ModificadoPor = P_Usuario WHERE CveOrigen = 'P' AND IdOrigen = P_Id AND CveStatus <> 'F';
+    CALL Entregas_CancelarPorOrigen('P', P_Id, NULL, P_Usuario);
     UPDATE Peticiones SET CveStatus = 'C', ModificadoPor = P_Usuario WHERE Id = P_Id;
 END //
 
