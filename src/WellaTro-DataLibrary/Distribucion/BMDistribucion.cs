@@ -1081,18 +1081,18 @@ namespace Evlatia.DataLibrary
         /// <returns>La orden de transporte si existe</returns>
         protected static OrdenTransporte ValidarOrdenTransporteEditable(uint id, bool requerida = false)
         {
-            OrdenTransporte pedido = DAOrdenesTransporte.Obtener(id, getFullEntregas: true);
-            if (pedido != null)
+            OrdenTransporte orden = DAOrdenesTransporte.Obtener(id, getFullEntregas: true);
+            if (orden != null)
             {
-                if (pedido.Status == StatusOrdenTransporte.Cancelada)
+                if (orden.Status == StatusOrdenTransporte.Cancelada)
                     throw new ZeionException(Resources.OrdenTansporteCancelada);
-                if (pedido.Status == StatusOrdenTransporte.Procesada)
+                if (orden.Status == StatusOrdenTransporte.Procesada)
                     throw new ZeionException(Resources.OrdenTransporteProcesada);
-                if (pedido.Status == StatusOrdenTransporte.Finalizada)
+                if (orden.Status == StatusOrdenTransporte.Finalizada)
                     throw new ZeionException(Resources.OrdenTransporteFinalizada);
             }
             else if (requerida) throw new ZeionException(Resources.OrdenTransporteNoExiste);
-            return pedido;
+            return orden;
         }
 
         public static void ProcesarDisponiblesEntrega(uint idEntrega)
@@ -1236,9 +1236,9 @@ namespace Evlatia.DataLibrary
             {
                 Entregas temporal;
                 //obtenemos las entregas para cada petición
-                foreach (uint idPeticion in ids)
+                foreach (uint idOrigen in ids)
                 {
-                    temporal = DAEntregas.ObtenerPorOrigen(origen, idPeticion,conexion.Connection);
+                    temporal = DAEntregas.ObtenerPorOrigen(origen, idOrigen,conexion.Connection);
                     if (temporal.Count > 0) resultado.AddRange(temporal);
                 }
                 //agregamos las direcciones a las entregas donde su tipo sea domicilio
