@@ -76,7 +76,7 @@ public class DAPeticiones
 				}
 			}
 
-			if(resultado & obtenerDetalle)
+			if(resultado && obtenerDetalle)
 			{
 				registro.Detalles = ObtenerDetallesPorPeticion(id, context.Connection);
 				registro.Entregas = DAEntregas.ObtenerPorOrigen(TipoOrigenEntrega.Peticion, id, context.Connection);
